@@ -90,26 +90,26 @@ namespace RebroLauncher.Tests {
             Store("main.example", 443, true, "sub.example", 443, true);
 
             var dialog = new LoginServerDialog(new LicenseManager.Settings());
-            IButtonControl ok = dialog.AcceptButton;
-            Assert.True(((Button)ok).Enabled);
+            Button ok = (Button)dialog.AcceptButton;
+            Assert.True(ok.Enabled);
 
             dialog.Server = "bad host";
-            Assert.False(((Button)ok).Enabled);
+            Assert.False(ok.Enabled);
             dialog.Server = "";
-            Assert.False(((Button)ok).Enabled);
+            Assert.False(ok.Enabled);
             dialog.Server = "10.0.0.1";
             dialog.Port = 0;
-            Assert.False(((Button)ok).Enabled);
+            Assert.False(ok.Enabled);
             dialog.Port = 65535;
-            Assert.True(((Button)ok).Enabled);
+            Assert.True(ok.Enabled);
 
             dialog.SubServer = "bad host";
-            Assert.False(((Button)ok).Enabled);
+            Assert.False(ok.Enabled);
             dialog.SubServer = "sub.example";
             dialog.SubPort = 65536;
-            Assert.False(((Button)ok).Enabled);
+            Assert.False(ok.Enabled);
             dialog.SubServer = "";
-            Assert.True(((Button)ok).Enabled);
+            Assert.True(ok.Enabled);
         }
 
         [Fact]
