@@ -354,6 +354,8 @@ namespace RebroLauncher {
             this.SubServer = settings.SubLoginServer;
             this.SubPort = settings.SubLoginPort;
             this.SubUseSsl = settings.SubLoginUseSsl;
+            // A value equal to the empty text raises no TextChanged, so validate once here.
+            ServerChangedHandler(this, EventArgs.Empty);
 
             // With no saved secondary server the panel is hidden and disabled and the form shrinks
             // by its height (70), e.g. 190 to 120 client height, leaving the OK and Cancel buttons

@@ -110,6 +110,10 @@ namespace RebroLauncher.Tests {
             Assert.False(ok.Enabled);
             dialog.SubServer = "";
             Assert.True(ok.Enabled);
+
+            Store("", 0, true, "", 0, true);
+            var empty = new LoginServerDialog(new LicenseManager.Settings());
+            Assert.False(((Button)empty.AcceptButton).Enabled);
         }
 
         [Fact]
