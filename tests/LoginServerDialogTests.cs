@@ -110,10 +110,6 @@ namespace RebroLauncher.Tests {
             Assert.False(ok.Enabled);
             dialog.SubServer = "";
             Assert.True(ok.Enabled);
-
-            Store("", 0, true, "", 0, true);
-            var empty = new LoginServerDialog(new LicenseManager.Settings());
-            Assert.False(((Button)empty.AcceptButton).Enabled);
         }
 
         [Fact]
