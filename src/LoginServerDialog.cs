@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using System.Net.Sockets;
+using System.Net;
 
 namespace RebroLauncher {
     public class LoginServerDialog : Form {
@@ -386,7 +386,7 @@ namespace RebroLauncher {
         /// text, so empty or non-numeric input counts as invalid.
         /// </summary>
         private bool InvalidPort(int port) {
-            return port <= 0 || port > 0xFFFF;
+            return port <= 0 || port > IPEndPoint.MaxPort;
         }
 
         #endregion
