@@ -183,7 +183,7 @@ namespace RebroLauncher {
             // 
             // okButton
             // 
-            this.okButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            this.okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.okButton.Location = new System.Drawing.Point(182, 155);
             this.okButton.Name = "okButton";
@@ -194,7 +194,7 @@ namespace RebroLauncher {
             // 
             // cancelButton
             // 
-            this.cancelButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            this.cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.cancelButton.Location = new System.Drawing.Point(263, 155);
             this.cancelButton.Name = "cancelButton";
