@@ -6,14 +6,14 @@ namespace RebroLauncher {
     public class LoginServerDialog : Form {
         #region member
 
-        private Label label1;
-        private Label label2;
+        private Label serverLabel;
+        private Label portLabel;
         private TextBox serverTextBox;
         private TextBox portTextBox;
         private RadioButton httpsRadioButton;
         private RadioButton httpRadioButton;
-        private Label label3;
-        private Label label4;
+        private Label subServerLabel;
+        private Label subPortLabel;
         private TextBox subServerTextBox;
         private TextBox subPortTextBox;
         private RadioButton subHttpsRadioButton;
@@ -45,14 +45,14 @@ namespace RebroLauncher {
         #region Windows Form Designer generated code
 
         private void InitializeComponent() {
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.serverLabel = new System.Windows.Forms.Label();
+            this.portLabel = new System.Windows.Forms.Label();
             this.serverTextBox = new System.Windows.Forms.TextBox();
             this.portTextBox = new System.Windows.Forms.TextBox();
             this.httpsRadioButton = new System.Windows.Forms.RadioButton();
             this.httpRadioButton = new System.Windows.Forms.RadioButton();
-            this.label3 = new System.Windows.Forms.Label();
-            this.label4 = new System.Windows.Forms.Label();
+            this.subServerLabel = new System.Windows.Forms.Label();
+            this.subPortLabel = new System.Windows.Forms.Label();
             this.subPortTextBox = new System.Windows.Forms.TextBox();
             this.subServerTextBox = new System.Windows.Forms.TextBox();
             this.subHttpsRadioButton = new System.Windows.Forms.RadioButton();
@@ -65,23 +65,23 @@ namespace RebroLauncher {
             this.subPanel.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // serverLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 15);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(45, 12);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "サーバー";
+            this.serverLabel.AutoSize = true;
+            this.serverLabel.Location = new System.Drawing.Point(12, 15);
+            this.serverLabel.Name = "serverLabel";
+            this.serverLabel.Size = new System.Drawing.Size(45, 12);
+            this.serverLabel.TabIndex = 0;
+            this.serverLabel.Text = "サーバー";
             // 
-            // label2
+            // portLabel
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(12, 40);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(33, 12);
-            this.label2.TabIndex = 2;
-            this.label2.Text = "ポート";
+            this.portLabel.AutoSize = true;
+            this.portLabel.Location = new System.Drawing.Point(12, 40);
+            this.portLabel.Name = "portLabel";
+            this.portLabel.Size = new System.Drawing.Size(33, 12);
+            this.portLabel.TabIndex = 2;
+            this.portLabel.Text = "ポート";
             // 
             // serverTextBox
             // 
@@ -123,23 +123,23 @@ namespace RebroLauncher {
             this.httpRadioButton.Text = "http";
             this.httpRadioButton.UseVisualStyleBackColor = true;
             // 
-            // label3
+            // subServerLabel
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(12, 15);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(64, 12);
-            this.label3.TabIndex = 6;
-            this.label3.Text = "サブサーバー";
+            this.subServerLabel.AutoSize = true;
+            this.subServerLabel.Location = new System.Drawing.Point(12, 15);
+            this.subServerLabel.Name = "subServerLabel";
+            this.subServerLabel.Size = new System.Drawing.Size(64, 12);
+            this.subServerLabel.TabIndex = 6;
+            this.subServerLabel.Text = "サブサーバー";
             // 
-            // label4
+            // subPortLabel
             // 
-            this.label4.AutoSize = true;
-            this.label4.Location = new System.Drawing.Point(12, 40);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(33, 12);
-            this.label4.TabIndex = 8;
-            this.label4.Text = "ポート";
+            this.subPortLabel.AutoSize = true;
+            this.subPortLabel.Location = new System.Drawing.Point(12, 40);
+            this.subPortLabel.Name = "subPortLabel";
+            this.subPortLabel.Size = new System.Drawing.Size(33, 12);
+            this.subPortLabel.TabIndex = 8;
+            this.subPortLabel.Text = "ポート";
             // 
             // subPortTextBox
             // 
@@ -205,10 +205,10 @@ namespace RebroLauncher {
             // 
             // mainPanel
             // 
-            this.mainPanel.Controls.Add(this.label1);
+            this.mainPanel.Controls.Add(this.serverLabel);
             this.mainPanel.Controls.Add(this.serverTextBox);
             this.mainPanel.Controls.Add(this.portTextBox);
-            this.mainPanel.Controls.Add(this.label2);
+            this.mainPanel.Controls.Add(this.portLabel);
             this.mainPanel.Controls.Add(this.httpsRadioButton);
             this.mainPanel.Controls.Add(this.httpRadioButton);
             this.mainPanel.Location = new System.Drawing.Point(0, 0);
@@ -218,12 +218,12 @@ namespace RebroLauncher {
             // 
             // subPanel
             // 
-            this.subPanel.Controls.Add(this.label3);
+            this.subPanel.Controls.Add(this.subServerLabel);
             this.subPanel.Controls.Add(this.subServerTextBox);
             this.subPanel.Controls.Add(this.subHttpRadioButton);
             this.subPanel.Controls.Add(this.subPortTextBox);
             this.subPanel.Controls.Add(this.subHttpsRadioButton);
-            this.subPanel.Controls.Add(this.label4);
+            this.subPanel.Controls.Add(this.subPortLabel);
             this.subPanel.Location = new System.Drawing.Point(0, 70);
             this.subPanel.Name = "subPanel";
             this.subPanel.Size = new System.Drawing.Size(350, 70);
